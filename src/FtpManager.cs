@@ -14,7 +14,7 @@ namespace Belsanix.MapDownloader {
         /// <summary>
         /// URL to the FTP server
         /// </summary>
-        public const string URL = @"ftp://203.0.113.10/";
+        public static string URL { get { return Properties.Settings.Default.URL; } }
 
         /// <summary>
         /// List of maps retrieved from the FTP server by DownloadList().

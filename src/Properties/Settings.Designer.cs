@@ -12,5 +12,14 @@ namespace Belsanix.MapDownloader.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("ftp://203.0.113.10/")]
+        public string URL {
+            get {
+                return ((string)(this["URL"]));
+            }
+        }
     }
 }
