@@ -41,7 +41,6 @@ namespace Belsanix.MapDownloader {
             listener.Stop();
             _server = Process.Start(new ProcessStartInfo("/usr/bin/python3",
                 string.Format("-m pyftpdlib -i 127.0.0.1 -p {0} -d {1}", port, Maps)) { UseShellExecute = false, RedirectStandardError = true });
-            _server.ErrorDataReceived += (s, e) => { };
             _server.BeginErrorReadLine();
             for (int i = 0; ; i++) {
                 try { new TcpClient("127.0.0.1", port).Close(); break; } catch (SocketException) { if (i > 100) throw; Thread.Sleep(100); }
