@@ -42,7 +42,8 @@ namespace Belsanix.MapDownloader {
             BtnBrowse.Click += (s, evt) => {
                 FolderBrowserDialog browser = new FolderBrowserDialog();
                 browser.RootFolder = Environment.SpecialFolder.MyComputer;
-                browser.ShowDialog();
+                if (browser.ShowDialog() != DialogResult.OK)
+                    return;
                 TxtDataDir.Text = browser.SelectedPath;
                 Config.InstallDirectory = browser.SelectedPath;
             };
@@ -130,7 +131,16 @@ namespace Belsanix.MapDownloader {
             Downloadable(false);
             // The buttons are disabled before queuing the work, so a second click cannot start a
             // parallel run.
-            ThreadPool.QueueUserWorkItem(new WaitCallback((object x) => FtpManager.Instance.DownloadAll(toDownload)));
+            ThreadPool.QueueUserWorkItem(new WaitCallback((object x) => {
+                // An exception left on a pool thread would end the process. A failed run is shown
+                // instead, and the maps not yet installed stay listed.
+                try {
+                    FtpManager.Instance.DownloadAll(toDownload);
+                } catch (Exception ex) {
+                    Status = string.Format("Download failed: {0}", ex.Message);
+                    Downloadable(true);
+                }
+            }));
         }
     }
 }

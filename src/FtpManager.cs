@@ -63,6 +63,7 @@ namespace Belsanix.MapDownloader {
                     _maps.Add(map);
                     maps.Items.Add(map);
                 }
+                responseReader.Close();
             }
         }
 
@@ -199,8 +200,9 @@ namespace Belsanix.MapDownloader {
                     Console.WriteLine(x);
                 }
 
-                // Closing the zip releases its handle on the temp file.
+                // Closing the zip releases its handle on the temp file, which is then deleted.
                 zip.Close();
+                File.Delete(tempFile);
             }
 
             FrmMain.Instance.Status = string.Format("Downloaded and installed {0} maps!", filesComplete);

@@ -95,11 +95,10 @@ namespace Belsanix.MapDownloader {
         }
 
         /// <summary>
-        /// Lists the server, checks the maps with these file names and clicks "Download Selected",
-        /// then waits until the controls are enabled again.
+        /// Checks the listed maps with these file names and clicks "Download Selected", then waits
+        /// until the controls are enabled again.
         /// </summary>
         void Download(params string[] files) {
-            ListMaps();
             OnForm(() => {
                 var list = _form.GetMapList();
                 for (int i = 0; i < list.Items.Count; i++)
@@ -125,6 +124,7 @@ namespace Belsanix.MapDownloader {
         [Fact]
         public void DownloadInstallsMixAndPackEntriesAndTakesThemOffTheList() {
             File.WriteAllText(Path.Combine(_fixture.Data, "Plain.mix"), "older copy");
+            ListMaps();
             Download("Plain.mix", "Pack.zip");
 
             Assert.Equal(10486, new FileInfo(Path.Combine(_fixture.Data, "Plain.mix")).Length);
@@ -133,6 +133,14 @@ namespace Belsanix.MapDownloader {
             Assert.False(File.Exists(Path.Combine(_fixture.Data, "readme.txt")));
             Assert.Equal("Downloaded and installed 3 maps!", OnForm(() => _form.Controls["LblStatus"].Text));
             Assert.Equal(new[] { "Evil", "Field" }, OnForm(() => _form.GetMapList().Items.Cast<Map>().Select(m => m.DisplayName).OrderBy(n => n).ToArray()));
+
+            // A map gone from the server since the listing shows the failure and stays listed.
+            File.WriteAllBytes(Path.Combine(_fixture.Maps, "Gone.mix"), new byte[10]);
+            ListMaps();
+            File.Delete(Path.Combine(_fixture.Maps, "Gone.mix"));
+            Download("Gone.mix");
+            Assert.StartsWith("Download failed: ", OnForm(() => _form.Controls["LblStatus"].Text));
+            Assert.Contains("Gone", OnForm(() => _form.GetMapList().Items.Cast<Map>().Select(m => m.DisplayName).ToArray()));
         }
 
         [Fact]
@@ -140,10 +148,23 @@ namespace Belsanix.MapDownloader {
             Config.Load();
             Assert.Equal(_fixture.Data, Config.InstallDirectory);
             Assert.Equal(_fixture.Data, OnForm(() => _form.Controls["TxtDataDir"].Text));
+
+            // Cancelling the "..." dialog keeps the directory.
+            var click = _form.BeginInvoke(new Action(() => ((Button)_form.Controls["BtnBrowse"]).PerformClick()));
+            Form dialog;
+            for (int i = 0; (dialog = OnForm(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != _form))) == null; i++) {
+                Assert.True(i < 100, "the folder dialog did not open");
+                Thread.Sleep(100);
+            }
+            _form.Invoke(new Action(dialog.Close));
+            _form.EndInvoke(click);
+            Assert.Equal(_fixture.Data, Config.InstallDirectory);
+            Assert.Equal(_fixture.Data, OnForm(() => _form.Controls["TxtDataDir"].Text));
         }
 
         [Fact]
         public void PackEntriesOutsideTheDataDirectoryAreNotWritten() {
+            ListMaps();
             Download("Evil.zip");
 
             Assert.False(File.Exists(Path.Combine(_fixture.Root, "game", "Outside.mix")));
