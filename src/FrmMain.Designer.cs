@@ -40,7 +40,7 @@ namespace Belsanix.MapDownloader {
             this.LstMaps.Name = "LstMaps";
             this.LstMaps.Size = new System.Drawing.Size(233, 529);
             this.LstMaps.TabIndex = 0;
-            this.LstMaps.SelectedIndexChanged += new System.EventHandler(this.checkedListBox1_SelectedIndexChanged);
+            this.LstMaps.SelectedIndexChanged += new System.EventHandler(this.LstMaps_SelectedIndexChanged);
             // 
             // TxtDataDir
             // 
@@ -58,7 +58,7 @@ namespace Belsanix.MapDownloader {
             this.LblDataDir.Size = new System.Drawing.Size(127, 13);
             this.LblDataDir.TabIndex = 2;
             this.LblDataDir.Text = "Renegade data directory:";
-            this.LblDataDir.Click += new System.EventHandler(this.data_dir_Click);
+            this.LblDataDir.Click += new System.EventHandler(this.LblDataDir_Click);
             // 
             // BtnBrowse
             // 

@@ -58,11 +58,11 @@ namespace Belsanix.MapDownloader {
             Environment.Exit(0);
         }
 
-        private void data_dir_Click(object sender, EventArgs e) {
+        private void LblDataDir_Click(object sender, EventArgs e) {
 
         }
 
-        private void checkedListBox1_SelectedIndexChanged(object sender, EventArgs e) {
+        private void LstMaps_SelectedIndexChanged(object sender, EventArgs e) {
 
         }
 
