@@ -103,16 +103,16 @@ namespace Belsanix.MapDownloader {
         /// <summary>
         /// Determine if we can download new files.
         /// </summary>
-        /// <param name="truefalse">Can we download?</param>
-        public void Downloadable(bool truefalse) {
+        /// <param name="enabled">Can we download?</param>
+        public void Downloadable(bool enabled) {
             if (BtnDownload.InvokeRequired)
                 BtnDownload.Invoke(new ThreadStart(() => BtnDownload.Enabled = true));
             else
-                BtnDownload.Enabled = truefalse;
+                BtnDownload.Enabled = enabled;
 
             // These two always go through Invoke, which also works when called from the UI thread.
-            BtnBrowse.Invoke(new Action(() => BtnBrowse.Enabled = truefalse));
-            LstMaps.Invoke(new Action(() => LstMaps.Enabled = truefalse));
+            BtnBrowse.Invoke(new Action(() => BtnBrowse.Enabled = enabled));
+            LstMaps.Invoke(new Action(() => LstMaps.Enabled = enabled));
         }
 
         /// <summary>
