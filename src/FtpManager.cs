@@ -95,7 +95,7 @@ namespace Belsanix.MapDownloader {
             foreach (var map in maps) {
                 FrmMain.Instance.Status = string.Format("Downloading {0}...", map.FileName);
 
-                var request = (FtpWebRequest)WebRequest.Create(FtpManager.URL + map.FileName);
+                var request = (FtpWebRequest)WebRequest.Create(URL + map.FileName);
                 request.Method = WebRequestMethods.Ftp.DownloadFile;
                 var stream = request.GetResponse().GetResponseStream();
 
@@ -115,8 +115,8 @@ namespace Belsanix.MapDownloader {
                     if (length > 0) {
                         // This relies on the received bytes never exceeding the listed size.
                         // Example: 2,621,440 of 5,242,880 bytes gives 50.
-                        FrmMain.Instance.SetFileBar((int)(((double)total / (double)map.FileSize) * 100d));
-                        FrmMain.Instance.SetTotalBar((int)(((double)downloaded / (double)totalSize) * 100d));
+                        FrmMain.Instance.SetFileBar((int)(((double)total / map.FileSize) * 100d));
+                        FrmMain.Instance.SetTotalBar((int)(((double)downloaded / totalSize) * 100d));
                     }
                 }
 
@@ -171,7 +171,7 @@ namespace Belsanix.MapDownloader {
                             var output_stream = new FileStream(target, FileMode.Create);
                             FrmMain.Instance.Status = string.Format("Extracting {0}...", file);
 
-                            var unzip = zip.GetInputStream(zip.GetEntry(file.ToString()));
+                            var unzip = zip.GetInputStream(entry);
 
                             length = 0;
                             while (unzip.CanRead && (length = unzip.Read(bytes, 0, bytes.Length)) > 0) {
